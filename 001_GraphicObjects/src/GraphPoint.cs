@@ -159,8 +159,8 @@ namespace GraphicObjects
       resultNode.Add(attribute);
 
       // ImageNr is always written, unlike the title and link attributes, which are left out when
-      // empty.
-      attribute = new XAttribute("ImageNr", ImageNr);
+      // empty; a point without one, such as a link to a web page, writes it empty.
+      attribute = new XAttribute("ImageNr", ImageNr ?? string.Empty);
       resultNode.Add(attribute);
 
       if (!string.IsNullOrEmpty(Title))
