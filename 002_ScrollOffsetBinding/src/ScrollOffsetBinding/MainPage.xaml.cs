@@ -444,7 +444,7 @@ namespace ScrollOffsetBinding
             {
                 switch (item.ObjType)
                 {
-                    case GraphicObjectType.GraphicObjectLine:
+                    case GraphicObjectType.Line:
                         if (this.model.DisplayLine)
                         {
                             GraphLine line = (GraphLine)item;
@@ -467,7 +467,7 @@ namespace ScrollOffsetBinding
 
                         break;
 
-                    case GraphicObjectType.GraphicObjectPoint:
+                    case GraphicObjectType.Point:
                         if (this.model.DisplayPoint)
                         {
                             GraphPoint point = (GraphPoint)item;
@@ -522,7 +522,7 @@ namespace ScrollOffsetBinding
                                         this.SetTooltip(point, circle);
                                         break;
 
-                                    case SymbolType.Rhomb:
+                                    case SymbolType.Diamond:
                                         Polygon rhomb = new Polygon();
                                         // The four vertices form a diamond inside a 2r by 2r box,
                                         // so the same radius offset as the other symbols centres
@@ -571,7 +571,7 @@ namespace ScrollOffsetBinding
 
                         break;
 
-                    case GraphicObjectType.GraphicObjectText:
+                    case GraphicObjectType.Text:
                         if (this.model.DisplayText)
                         {
                             GraphText text = (GraphText)item;
