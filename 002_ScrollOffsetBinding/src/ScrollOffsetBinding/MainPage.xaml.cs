@@ -17,6 +17,7 @@ namespace ScrollOffsetBinding
     using System.Windows.Shapes;
     using GraphicObjects;
     using ImageScroller;
+    using LinqToVisualTree;
     using PanoControlsBaseData;
     using ScrollOffsetBinding.Resources;
 
@@ -1011,6 +1012,16 @@ namespace ScrollOffsetBinding
             this.scrollViewer.ScrollToHorizontalOffset(newScrollPosition);
             this.scrollViewer.Visibility = Visibility.Visible;
             this.canvas1.Visibility = Visibility.Visible;
+        }
+
+        private void scrollViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The ScrollViewer raises no event when its offset changes; the horizontal ScrollBar in
+            // its template carries the offset. Following that bar's value keeps XPosition, and with
+            // it the overlay, in step with every scroll.
+            this.scrollViewer.ApplyTemplate();
+            ScrollBar horizontalScrollBar = this.scrollViewer.Descendants().OfType<ScrollBar>().First(bar => bar.Orientation == Orientation.Horizontal);
+            horizontalScrollBar.ValueChanged += (s, args) => this.XPosition = args.NewValue;
         }
 
         private void LoadXml(string filename, bool loadFirst)
