@@ -147,7 +147,6 @@ namespace ScrollOffsetBinding
             this.buttonSelectPano.Visibility = controlVisibility;
             this.buttonAbout.Visibility = controlVisibility;
             this.buttonMap.Visibility = controlVisibility;
-            this.buttonMap.IsEnabled = false;
             this.buttonRandom.Visibility = controlVisibility;
             this.comboBoxHotspots.Visibility = controlVisibility;
             this.buttonSelectPlace.Visibility = controlVisibility;
