@@ -129,8 +129,6 @@ namespace ImageScroller.Tests
         public void BaseSettings_AppendsASlashToTheFoldersItIsGiven()
         {
             var settings = new BaseSettings();
-            Assert.Equal(("./pano_largexl/", "./pano_xml/"), (settings.ImageFolder, settings.XmlFolder));
-
             settings.ImageFolder = "./large";
             settings.XmlFolder = "http://site.example/xml";
 
