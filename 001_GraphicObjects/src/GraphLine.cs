@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
@@ -91,19 +92,19 @@ namespace GraphicObjects
                 switch (attribute.Name.LocalName)
                 {
                     case "X1":
-                        double.TryParse(attribute.Value.ToString(), out result);
+                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.X1 = result;
                         break;
                     case "Y1":
-                        double.TryParse(attribute.Value.ToString(), out result);
+                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.Y1 = result;
                         break;
                     case "X2":
-                        double.TryParse(attribute.Value.ToString(), out result);
+                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.X2 = result;
                         break;
                     case "Y2":
-                        double.TryParse(attribute.Value.ToString(), out result);
+                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.Y2 = result;
                         break;
                     case "Color":
@@ -124,13 +125,13 @@ namespace GraphicObjects
         {
             XElement xeLine = new XElement("Line");
 
-            XAttribute xaX1 = new XAttribute("X1", this.X1.ToString());
+            XAttribute xaX1 = new XAttribute("X1", this.X1.ToString(CultureInfo.InvariantCulture));
             xeLine.Add(xaX1);
-            XAttribute xaY1 = new XAttribute("Y1", this.Y1.ToString());
+            XAttribute xaY1 = new XAttribute("Y1", this.Y1.ToString(CultureInfo.InvariantCulture));
             xeLine.Add(xaY1);
-            XAttribute xaX2 = new XAttribute("X2", this.X2.ToString());
+            XAttribute xaX2 = new XAttribute("X2", this.X2.ToString(CultureInfo.InvariantCulture));
             xeLine.Add(xaX2);
-            XAttribute xaY2 = new XAttribute("Y2", this.Y2.ToString());
+            XAttribute xaY2 = new XAttribute("Y2", this.Y2.ToString(CultureInfo.InvariantCulture));
             xeLine.Add(xaY2);
             XAttribute xaColor = new XAttribute("Color", this.ObjColor.ToString() );
             xeLine.Add(xaColor);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -87,15 +88,15 @@ namespace GraphicObjects
             Double value;
             // A value that fails to parse leaves the out variable at 0, so a malformed coordinate
             // loads as 0 rather than raising an error.
-            Double.TryParse(item.Value.ToString(), out value);
+            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosX = value;
             break;
           case "Y":
-            Double.TryParse(item.Value.ToString(), out value);
+            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosY = value;
             break;
           case "R":
-            Double.TryParse(item.Value.ToString(), out value);
+            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.Radius = value;
             break;
           case "Color":
@@ -144,15 +145,15 @@ namespace GraphicObjects
     {
       System.Xml.Linq.XElement resultNode = new System.Xml.Linq.XElement("Point");
 
-      // ToString uses the current culture, so the decimal separator written here depends on the
-      // machine; Load parses with the current culture as well.
-      XAttribute attribute = new XAttribute("X", PosX.ToString());
+      // Positions are written with the invariant culture, so the decimal separator is a period on
+      // every machine; Load parses them the same way.
+      XAttribute attribute = new XAttribute("X", PosX.ToString(CultureInfo.InvariantCulture));
       resultNode.Add(attribute);
 
-      attribute = new XAttribute("Y", PosY.ToString());
+      attribute = new XAttribute("Y", PosY.ToString(CultureInfo.InvariantCulture));
       resultNode.Add(attribute);
 
-      attribute = new XAttribute("R", Radius.ToString());
+      attribute = new XAttribute("R", Radius.ToString(CultureInfo.InvariantCulture));
       resultNode.Add(attribute);
 
       attribute = new XAttribute("Color", ObjColor.ToString());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -90,11 +91,11 @@ namespace GraphicObjects
         {
           case "X":
             Double value;
-            Double.TryParse(item.Value.ToString(), out value);
+            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosX = value;
             break;
           case "Y":
-            Double.TryParse(item.Value.ToString(), out value);
+            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosY = value;
             break;
           case "Text":
@@ -148,10 +149,10 @@ namespace GraphicObjects
     {
       System.Xml.Linq.XElement resultNode = new System.Xml.Linq.XElement("Text");
 
-      XAttribute attribute = new XAttribute("X", this.PosX.ToString());
+      XAttribute attribute = new XAttribute("X", this.PosX.ToString(CultureInfo.InvariantCulture));
       resultNode.Add(attribute);
 
-      attribute = new XAttribute("Y", this.PosY.ToString());
+      attribute = new XAttribute("Y", this.PosY.ToString(CultureInfo.InvariantCulture));
       resultNode.Add(attribute);
 
       // Text must not be null here.

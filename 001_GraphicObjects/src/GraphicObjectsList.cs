@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using System.Windows;
 
@@ -354,10 +356,10 @@ namespace GraphicObjects
                                 jsonLines += ",";
                             }
                             jsonLines += "{ ";
-                            jsonLines += "'X1': " + line.X1.ToString() + ", " +
-                                         "'Y1': " + line.Y1.ToString() + ", " +
-                                         "'X2': " + line.X2.ToString() + ", " +
-                                         "'Y2': " + line.Y2.ToString() + ", " +
+                            jsonLines += "'X1': " + line.X1.ToString(CultureInfo.InvariantCulture) + ", " +
+                                         "'Y1': " + line.Y1.ToString(CultureInfo.InvariantCulture) + ", " +
+                                         "'X2': " + line.X2.ToString(CultureInfo.InvariantCulture) + ", " +
+                                         "'Y2': " + line.Y2.ToString(CultureInfo.InvariantCulture) + ", " +
                                          "'Col': " + "'#" +
                                                         line.ObjColorR.ToString("X2") +
                                                         line.ObjColorG.ToString("X2") +
@@ -375,11 +377,11 @@ namespace GraphicObjects
                                 jsonTexts += ",";
                             }
                             jsonTexts += "{ ";
-                            jsonTexts += "'X1': " + text.PosX.ToString() + ", " +
-                                         "'Y1': " + text.PosY.ToString() + ", ";
+                            jsonTexts += "'X1': " + text.PosX.ToString(CultureInfo.InvariantCulture) + ", " +
+                                         "'Y1': " + text.PosY.ToString(CultureInfo.InvariantCulture) + ", ";
                             string txt = text.Text.Replace("\r\n", "#");    // no line feed in JSON
                             txt = txt.Replace("'", "$");                    // no ' in JSON
-                            jsonTexts += "'Text': " + "'" + txt + "', ";
+                            jsonTexts += "'Text': " + "'" + JsonEscape(txt) + "', ";
                             string strAlign = "left";
                             if (text.HorizontalAlign == GraphText.HorizontalTextAlign.Center)
                             {
@@ -418,9 +420,9 @@ namespace GraphicObjects
                                 jsonPoints += ",";
                             }
                             jsonPoints += "{ ";
-                            jsonPoints += "'X1': " + figur.PosX.ToString() + ", " +
-                                          "'Y1': " + figur.PosY.ToString() + ", " +
-                                          "'R': " + figur.Radius.ToString() + ", ";
+                            jsonPoints += "'X1': " + figur.PosX.ToString(CultureInfo.InvariantCulture) + ", " +
+                                          "'Y1': " + figur.PosY.ToString(CultureInfo.InvariantCulture) + ", " +
+                                          "'R': " + figur.Radius.ToString(CultureInfo.InvariantCulture) + ", ";
                             int iSymbol = (int)figur.Symbol;
                             jsonPoints += "'S': " + iSymbol.ToString() + ", " +
                                           "'Col': " + "'#" +
@@ -428,8 +430,8 @@ namespace GraphicObjects
                                                         figur.ObjColorG.ToString("X2") +
                                                         figur.ObjColorB.ToString("X2") + "', ";
                             jsonPoints += "'Id': " + "'" + figur.ImageNr + "', ";
-                            jsonPoints += "'Title': " + "'" + figur.Title + "', ";
-                            jsonPoints += "'Url': " + "'" + figur.Url + "' ";
+                            jsonPoints += "'Title': " + "'" + JsonEscape(figur.Title) + "', ";
+                            jsonPoints += "'Url': " + "'" + JsonEscape(figur.Url) + "' ";
                             jsonPoints += "} ";
                             firstPoint = false;
                         }
@@ -442,16 +444,11 @@ namespace GraphicObjects
             ret += jsonLines;
             ret += "], 'texts': [";
             ret += jsonTexts;
-            // The points array is written only when at least one text exists. With no texts the
-            // result has no points key, even if points are present.
-            if (!string.IsNullOrEmpty(jsonTexts))
-            {
-                ret += "], 'points': [";
-                ret += jsonPoints;
-            }
+            ret += "], 'points': [";
+            ret += jsonPoints;
             ret += "]}";
-            // This swaps every single quote, including any inside point titles or URLs, which are
-            // not escaped.
+            // This swaps every single quote for a double quote; quotes inside the values were
+            // escaped by JsonEscape, so they are kept.
             return ret.Replace("'", "\"");
         }
 
@@ -483,10 +480,10 @@ namespace GraphicObjects
                                 first = false;
                             }
                             json += "{" + newLine;
-                            json += "\"X1\":" + line.X1.ToString() + "," + newLine;
-                            json += "\"Y1\":" + line.Y1.ToString() + "," + newLine;
-                            json += "\"X2\":" + line.X2.ToString() + "," + newLine;
-                            json += "\"Y2\":" + line.Y2.ToString() + "," + newLine;
+                            json += "\"X1\":" + line.X1.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"Y1\":" + line.Y1.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"X2\":" + line.X2.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"Y2\":" + line.Y2.ToString(CultureInfo.InvariantCulture) + "," + newLine;
                             json += "\"Col\":" + line.ObjColor.ToString() + newLine;
                             json += "}";
                         }
@@ -525,12 +522,12 @@ namespace GraphicObjects
                                 first = false;
                             }
                             json += "{" + newLine;
-                            json += "\"X1\":" + text.PosX.ToString() + "," + newLine;
-                            json += "\"Y1\":" + text.PosY.ToString() + "," + newLine;
+                            json += "\"X1\":" + text.PosX.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"Y1\":" + text.PosY.ToString(CultureInfo.InvariantCulture) + "," + newLine;
                             // Same substitutions as ToJson, so both exports encode text alike.
                             string txt = text.Text.Replace("\r\n", "#");    // no line feed in JSON
                             txt = txt.Replace("'", "$");                    // no ' in JSON
-                            json += "\"Text\":\"" + txt + "\"," + newLine;
+                            json += "\"Text\":\"" + JsonEscape(txt) + "\"," + newLine;
                             json += "\"Align\":\"";
                             switch (text.HorizontalAlign)
                             {
@@ -601,14 +598,14 @@ namespace GraphicObjects
                                 first = false;
                             }
                             json += "{" + newLine;
-                            json += "\"X1\":" + figur.PosX.ToString() + "," + newLine;
-                            json += "\"Y1\":" + figur.PosY.ToString() + "," + newLine;
-                            json += "\"R\":" + figur.Radius.ToString() + "," + newLine;
+                            json += "\"X1\":" + figur.PosX.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"Y1\":" + figur.PosY.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"R\":" + figur.Radius.ToString(CultureInfo.InvariantCulture) + "," + newLine;
                             json += "\"S\":\"" + figur.Symbol.ToString() + "\"," + newLine;
                             json += "\"Col\":" + figur.ObjColor + "," + newLine;
                             json += "\"Id\":\"" + figur.ImageNr + "\"," + newLine;
-                            json += "\"Title\":\"" + figur.Title + "\"," + newLine;
-                            json += "\"Url\":\"" + figur.Url + "\"" + newLine;
+                            json += "\"Title\":\"" + JsonEscape(figur.Title) + "\"," + newLine;
+                            json += "\"Url\":\"" + JsonEscape(figur.Url) + "\"" + newLine;
                             json += "}";
                         }
                         break;
@@ -620,6 +617,31 @@ namespace GraphicObjects
             json += newLine + "]";
 
             return json;
+        }
+
+        /// <summary>
+        /// Escapes a value for a JSON string: backslash, double quote and control characters, and
+        /// the single quote, which ToJson turns into the string delimiter.
+        /// </summary>
+        private static string JsonEscape(string value)
+        {
+            StringBuilder escaped = new StringBuilder();
+            foreach (char c in value ?? string.Empty)
+            {
+                if (c == '\\' || c == '"')
+                {
+                    escaped.Append('\\').Append(c);
+                }
+                else if (c < ' ' || c == '\'')
+                {
+                    escaped.Append("\\u").Append(((int)c).ToString("x4"));
+                }
+                else
+                {
+                    escaped.Append(c);
+                }
+            }
+            return escaped.ToString();
         }
         #endregion
     }

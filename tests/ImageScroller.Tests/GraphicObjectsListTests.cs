@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Text.Json;
 using System.Xml.Linq;
 using GraphicObjects;
 using Xunit;
@@ -13,6 +15,23 @@ namespace ImageScroller.Tests
             var list = new GraphicObjectsList();
             list.Load(XElement.Parse("<Objects>" + objects + "</Objects>"), GuiLanguage.English);
             return list;
+        }
+
+        private static void InCommaCulture(Action action)
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
 
         private static string[] AttributeNames(XElement element)
@@ -56,6 +75,21 @@ namespace ImageScroller.Tests
             Assert.Equal(new[] { "X1", "Y1", "X2", "Y2", "Color", "P" }, AttributeNames(stored.Element("Line")));
             Assert.Equal(new[] { "X", "Y", "Text", "VAlign", "Color", "HAlign", "D", "CrLf", "P", "I" }, AttributeNames(stored.Element("Text")));
             Assert.Equal(new[] { "X", "Y", "R", "Color", "ImageNr", "Title", "TitleE", "Group", "URL", "S" }, AttributeNames(stored.Element("Point")));
+        }
+
+        [Fact]
+        public void StoreAndLoad_WritePositionsWithAPoint_WhateverTheCulture()
+        {
+            InCommaCulture(() =>
+            {
+                GraphicObjectsList list = Load("<Line X1='0.5' Y1='1' X2='2' Y2='3' /><Text X='12.5' Y='2' Text='A' /><Point X='3.25' Y='4' R='1.5' />");
+                Assert.Equal(12.5, ((GraphText)list[1]).PosX);
+
+                XElement stored = list.Store(100);
+                Assert.Equal("0.5", stored.Element("Line").Attribute("X1").Value);
+                Assert.Equal("12.5", stored.Element("Text").Attribute("X").Value);
+                Assert.Equal(("3.25", "1.5"), (stored.Element("Point").Attribute("X").Value, stored.Element("Point").Attribute("R").Value));
+            });
         }
 
         [Fact]
@@ -139,13 +173,14 @@ namespace ImageScroller.Tests
         }
 
         [Fact]
-        public void ToJson_WritesColoursAsRgb_ReplacesQuotesAndLineBreaks_AndWritesPointsOnlyBesideTexts()
+        public void ToJson_WritesColoursAsRgb_ReplacesQuotesAndLineBreaks_AndWritesPointsWithOrWithoutTexts()
         {
             GraphicObjectsList withoutTexts = Load(
                 "<Line X1='1' Y1='2' X2='3' Y2='4' Color='-16711936' />" +
                 "<Point X='5' Y='6' R='2' ImageNr='7' />");
             Assert.Equal(
-                "{\"lines\": [{ \"X1\": 1, \"Y1\": 2, \"X2\": 3, \"Y2\": 4, \"Col\": \"#00FF00\"} ], \"texts\": []}",
+                "{\"lines\": [{ \"X1\": 1, \"Y1\": 2, \"X2\": 3, \"Y2\": 4, \"Col\": \"#00FF00\"} ], \"texts\": [], \"points\": [" +
+                "{ \"X1\": 5, \"Y1\": 6, \"R\": 2, \"S\": 1, \"Col\": \"#FF0000\", \"Id\": \"7\", \"Title\": \"\", \"Url\": \"\" } ]}",
                 withoutTexts.ToJson());
 
             GraphicObjectsList withTexts = Load(
@@ -158,6 +193,28 @@ namespace ImageScroller.Tests
                 "{ \"X1\": 5, \"Y1\": 6, \"R\": 2, \"S\": 2, \"Col\": \"#FF0000\", \"Id\": \"7\", \"Title\": \"T\", \"Url\": \"http://u.example/\" } ," +
                 "{ \"X1\": 8, \"Y1\": 9, \"R\": 3, \"S\": 1, \"Col\": \"#0000FF\", \"Id\": \"1\", \"Title\": \"\", \"Url\": \"\" } ]}",
                 withTexts.ToJson());
+        }
+
+        [Fact]
+        public void Json_EscapesQuotesBackslashesAndLineFeeds_AndWritesNumbersWithAPoint()
+        {
+            InCommaCulture(() =>
+            {
+                GraphicObjectsList list = Load(
+                    "<Text X='1.5' Y='2' Text='Say \"hi\"&#10;C:\\temp' />" +
+                    "<Point X='3' Y='4' Title='Tom&apos;s \"hut\"' URL='http://u.example/?a=\\b' />");
+
+                using JsonDocument all = JsonDocument.Parse(list.ToJson());
+                JsonElement text = all.RootElement.GetProperty("texts")[0];
+                JsonElement point = all.RootElement.GetProperty("points")[0];
+                Assert.Equal((1.5, "Say \"hi\"\nC:\\temp"), (text.GetProperty("X1").GetDouble(), text.GetProperty("Text").GetString()));
+                Assert.Equal(("Tom's \"hut\"", "http://u.example/?a=\\b"), (point.GetProperty("Title").GetString(), point.GetProperty("Url").GetString()));
+
+                using JsonDocument texts = JsonDocument.Parse(list.TextsToJson());
+                Assert.Equal("Say \"hi\"\nC:\\temp", texts.RootElement[0].GetProperty("Text").GetString());
+                using JsonDocument points = JsonDocument.Parse(list.PointsToJson());
+                Assert.Equal("Tom's \"hut\"", points.RootElement[0].GetProperty("Title").GetString());
+            });
         }
 
         [Fact]
