@@ -71,8 +71,7 @@ namespace ScrollOffsetBinding
             }
 
 
-            // A null locationList passes the check above but throws here.
-            if (locationList.Count > 0)
+            if (locationList != null && locationList.Count > 0)
             {       
                 this.dataGridPlaces.SelectedIndex = 0;
           }
@@ -155,6 +154,11 @@ namespace ScrollOffsetBinding
             // Upper-casing both sides gives a case-insensitive prefix search.
             string textBoxContent = this.textBoxSearch.Text.ToUpper();
 
+            if (this.dataGridPlaces.ItemsSource == null)
+            {
+                return;
+            }
+
             foreach (PanoControlsBaseData.DataLocation dataLocationListItem in this.dataGridPlaces.ItemsSource)
             {
                 string locationName = dataLocationListItem.Name.ToUpper();
@@ -179,7 +183,7 @@ namespace ScrollOffsetBinding
         {
             this.textBoxSearch.Text = string.Empty;
          
-            if (locationList.Count > 0)
+            if (locationList != null && locationList.Count > 0)
             {
                 this.dataGridPlaces.SelectedIndex = 0;
             }

@@ -60,7 +60,7 @@ namespace ScrollOffsetBinding
             foreach (PanoControlsBaseData.DataPano dataPano in panoList)
             {
                 // without Longitude there is no correct location
-                if (dataPano.Longitude > 0)
+                if (dataPano.Longitude != 0)
                 {
                     Location panoLocation = new Location(dataPano.Latitude, dataPano.Longitude);
                     Rectangle panoPoint = new Rectangle();
