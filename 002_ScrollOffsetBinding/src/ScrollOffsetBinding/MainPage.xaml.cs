@@ -227,6 +227,11 @@ namespace ScrollOffsetBinding
                 }
 
                 this.comboBoxNames.SelectedIndex = 0;
+                if (this.model.DisplayText)
+                {
+                    this.comboBoxNames.Visibility = Visibility.Visible;
+                    this.checkBoxLabelShow.Visibility = Visibility.Visible;
+                }
 
                 { //Hotspots//
                     List<GraphPoint> graphPointList = new List<GraphPoint>();
@@ -282,7 +287,7 @@ namespace ScrollOffsetBinding
             catch (Exception)
             {
                 // If the overlay data cannot be processed, the name list and label toggle are
-                // hidden rather than left showing stale data.
+                // hidden until an overlay loads again, rather than left showing stale data.
                 this.comboBoxNames.Visibility = Visibility.Collapsed;
                 this.checkBoxLabelShow.Visibility = Visibility.Collapsed;
             }
@@ -975,9 +980,11 @@ namespace ScrollOffsetBinding
 
             ImageFadeOut.Begin();
             // The image source is swapped only after the fade-out has finished, so the old picture
-            // fades before the new one loads.
-            ImageFadeOut.Completed += (send, args) =>
+            // fades before the new one loads. The handler removes itself, so it runs once.
+            EventHandler fadeOutCompleted = null;
+            fadeOutCompleted = (send, args) =>
             {
+                ImageFadeOut.Completed -= fadeOutCompleted;
                 this.scrollViewer.Visibility = Visibility.Collapsed;
                 this.image1.Opacity = 0;
                 this.currentImageName = filename;
@@ -997,6 +1004,7 @@ namespace ScrollOffsetBinding
                 image1.Source = bitmap;
                 this.image1.Opacity = 0;
             };
+            ImageFadeOut.Completed += fadeOutCompleted;
 
             // The target offset is kept until ImageOpened. Scrolling before the new image's width
             // is known would be limited to the old extent.
@@ -1099,6 +1107,7 @@ namespace ScrollOffsetBinding
             
             if (nextIndex >= 0)
             {
+                this.history.UpdateScrollPos(this._xPosition);
                 HistoryItem item = this.history[nextIndex];
                 this.LoadBitmap(item.ImageNr, item.ScrollerPos);
                 this.LoadXml(item.ImageNr, false);
@@ -1115,6 +1124,7 @@ namespace ScrollOffsetBinding
             
             if (nextIndex < this.history.Count)
             {
+                this.history.UpdateScrollPos(this._xPosition);
                 HistoryItem item = this.history[nextIndex];
                 this.LoadBitmap(item.ImageNr, item.ScrollerPos);
                 this.LoadXml(item.ImageNr, false);
@@ -1163,6 +1173,7 @@ namespace ScrollOffsetBinding
                         this.EnableBackForward();
                         this.StoreFavorites();
                         MessageBox.Show(StringLibrary.MainFavoriteAdded);
+                        this.comboBoxFavorites.SelectedIndex = 0;
                         break;
                     case 2:
                         // delete
