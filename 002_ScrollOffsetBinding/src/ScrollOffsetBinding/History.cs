@@ -78,7 +78,7 @@ namespace ScrollOffsetBinding
             string historyString = string.Empty;
 
             // access version
-            historyString = 1.ToString() + History.delimiter;
+            historyString = History.versionFormat.ToString() + History.delimiter;
 
             foreach (HistoryItem currHistoryItem in this)
             {

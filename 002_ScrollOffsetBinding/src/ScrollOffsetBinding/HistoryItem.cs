@@ -52,7 +52,7 @@ namespace ScrollOffsetBinding
             string historyItemString = string.Empty;
 
             // access version
-            historyItemString = 1.ToString() + delimiter;
+            historyItemString = versionFormat.ToString() + delimiter;
             
             // imageNr
             historyItemString = historyItemString + this.ImageNr + delimiter;           
