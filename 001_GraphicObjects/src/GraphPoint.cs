@@ -77,9 +77,9 @@ namespace GraphicObjects
       set { this.url = value; }
     }
 
-    public void Load(System.Xml.Linq.XElement lineElement)
+    public void Load(System.Xml.Linq.XElement pointElement)
     {
-      IEnumerable<XAttribute> attributes = lineElement.Attributes();
+      IEnumerable<XAttribute> attributes = pointElement.Attributes();
       foreach (XAttribute item in attributes)
       {
         switch (item.Name.LocalName)

@@ -82,9 +82,9 @@ namespace GraphicObjects
       set { this.useForIndex = value; }
     }
 
-    public void Load(XElement lineElement)
+    public void Load(XElement textElement)
     {
-      IEnumerable<XAttribute> attributes = lineElement.Attributes();
+      IEnumerable<XAttribute> attributes = textElement.Attributes();
       foreach (XAttribute item in attributes)
       {
         switch (item.Name.LocalName)

@@ -43,10 +43,10 @@ namespace GraphicObjects
                         this.Add(text);
                         break;
                     case "Point":
-                        GraphPoint figur = new GraphPoint();
-                        figur.GuiLanguage = guiLanguage;
-                        figur.Load(subEle);
-                        this.Add(figur);
+                        GraphPoint point = new GraphPoint();
+                        point.GuiLanguage = guiLanguage;
+                        point.Load(subEle);
+                        this.Add(point);
                         break;
                     default:
                         break;
@@ -95,13 +95,13 @@ namespace GraphicObjects
                         }
                         break;
                     case GraphicObjectType.Point:
-                        GraphPoint figur = graph as GraphPoint;
-                        if (figur != null)
+                        GraphPoint point = graph as GraphPoint;
+                        if (point != null)
                         {
-                            if ((figur.PosX < 0) ||
-                                (figur.PosX > maxWidth))
+                            if ((point.PosX < 0) ||
+                                (point.PosX > maxWidth))
                             {
-                                // figur not on paper, do not store
+                                // point not on paper, do not store
                                 printOnPaper = false;
                             }
                         }
@@ -307,10 +307,10 @@ namespace GraphicObjects
                         }
                         break;
                     case GraphicObjectType.Point:
-                        GraphPoint figur = graph as GraphPoint;
-                        if (figur != null)
+                        GraphPoint point = graph as GraphPoint;
+                        if (point != null)
                         {
-                            figur.PosX += offsetX;
+                            point.PosX += offsetX;
                         }
                         break;
                     case GraphicObjectType.Text:
@@ -412,26 +412,26 @@ namespace GraphicObjects
                         }
                         break;
                     case GraphicObjectType.Point:
-                        GraphPoint figur = graph as GraphPoint;
-                        if (figur != null)
+                        GraphPoint point = graph as GraphPoint;
+                        if (point != null)
                         {
                             if (!firstPoint)
                             {
                                 jsonPoints += ",";
                             }
                             jsonPoints += "{ ";
-                            jsonPoints += "'X1': " + figur.PosX.ToString(CultureInfo.InvariantCulture) + ", " +
-                                          "'Y1': " + figur.PosY.ToString(CultureInfo.InvariantCulture) + ", " +
-                                          "'R': " + figur.Radius.ToString(CultureInfo.InvariantCulture) + ", ";
-                            int iSymbol = (int)figur.Symbol;
+                            jsonPoints += "'X1': " + point.PosX.ToString(CultureInfo.InvariantCulture) + ", " +
+                                          "'Y1': " + point.PosY.ToString(CultureInfo.InvariantCulture) + ", " +
+                                          "'R': " + point.Radius.ToString(CultureInfo.InvariantCulture) + ", ";
+                            int iSymbol = (int)point.Symbol;
                             jsonPoints += "'S': " + iSymbol.ToString() + ", " +
                                           "'Col': " + "'#" +
-                                                        figur.ObjColorR.ToString("X2") +
-                                                        figur.ObjColorG.ToString("X2") +
-                                                        figur.ObjColorB.ToString("X2") + "', ";
-                            jsonPoints += "'Id': " + "'" + figur.ImageNr + "', ";
-                            jsonPoints += "'Title': " + "'" + JsonEscape(figur.Title) + "', ";
-                            jsonPoints += "'Url': " + "'" + JsonEscape(figur.Url) + "' ";
+                                                        point.ObjColorR.ToString("X2") +
+                                                        point.ObjColorG.ToString("X2") +
+                                                        point.ObjColorB.ToString("X2") + "', ";
+                            jsonPoints += "'Id': " + "'" + point.ImageNr + "', ";
+                            jsonPoints += "'Title': " + "'" + JsonEscape(point.Title) + "', ";
+                            jsonPoints += "'Url': " + "'" + JsonEscape(point.Url) + "' ";
                             jsonPoints += "} ";
                             firstPoint = false;
                         }
@@ -586,8 +586,8 @@ namespace GraphicObjects
                 switch (graph.ObjType)
                 {
                     case GraphicObjectType.Point:
-                        GraphPoint figur = graph as GraphPoint;
-                        if (figur != null)
+                        GraphPoint point = graph as GraphPoint;
+                        if (point != null)
                         {
                             if (!first)
                             {
@@ -598,14 +598,14 @@ namespace GraphicObjects
                                 first = false;
                             }
                             json += "{" + newLine;
-                            json += "\"X1\":" + figur.PosX.ToString(CultureInfo.InvariantCulture) + "," + newLine;
-                            json += "\"Y1\":" + figur.PosY.ToString(CultureInfo.InvariantCulture) + "," + newLine;
-                            json += "\"R\":" + figur.Radius.ToString(CultureInfo.InvariantCulture) + "," + newLine;
-                            json += "\"S\":\"" + figur.Symbol.ToString() + "\"," + newLine;
-                            json += "\"Col\":" + figur.ObjColor + "," + newLine;
-                            json += "\"Id\":\"" + figur.ImageNr + "\"," + newLine;
-                            json += "\"Title\":\"" + JsonEscape(figur.Title) + "\"," + newLine;
-                            json += "\"Url\":\"" + JsonEscape(figur.Url) + "\"" + newLine;
+                            json += "\"X1\":" + point.PosX.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"Y1\":" + point.PosY.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"R\":" + point.Radius.ToString(CultureInfo.InvariantCulture) + "," + newLine;
+                            json += "\"S\":\"" + point.Symbol.ToString() + "\"," + newLine;
+                            json += "\"Col\":" + point.ObjColor + "," + newLine;
+                            json += "\"Id\":\"" + point.ImageNr + "\"," + newLine;
+                            json += "\"Title\":\"" + JsonEscape(point.Title) + "\"," + newLine;
+                            json += "\"Url\":\"" + JsonEscape(point.Url) + "\"" + newLine;
                             json += "}";
                         }
                         break;

@@ -30,9 +30,9 @@ namespace ImageScroller
         /// Only the "Title" and "ImageNr" attributes are read and others are ignored. A missing
         /// attribute leaves its property null.
         /// </summary>
-        public void Load(XElement lineElement)
+        public void Load(XElement startPointElement)
         {
-            IEnumerable<XAttribute> attributes = lineElement.Attributes();
+            IEnumerable<XAttribute> attributes = startPointElement.Attributes();
             foreach (XAttribute attribute in attributes)
             {
                 switch (attribute.Name.LocalName)

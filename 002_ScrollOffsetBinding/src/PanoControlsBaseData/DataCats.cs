@@ -260,7 +260,7 @@ namespace PanoControlsBaseData
 	{
     	public void Load(System.Xml.Linq.XElement rootElement)
         {
-            DataCat aktucatDataCat;
+            DataCat currDataCat;
 
             // element - cat
             IEnumerable<XElement> elements = rootElement.Elements();
@@ -273,9 +273,9 @@ namespace PanoControlsBaseData
                     switch (elementName)
                     {
                         case "Cat":
-                            aktucatDataCat = new DataCat();
-                            aktucatDataCat.Load(currElement);
-                            this.Add(aktucatDataCat);
+                            currDataCat = new DataCat();
+                            currDataCat.Load(currElement);
+                            this.Add(currDataCat);
                             break;
                     }
                 }

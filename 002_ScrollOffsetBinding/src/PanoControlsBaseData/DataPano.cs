@@ -102,9 +102,9 @@ namespace PanoControlsBaseData
         /// unknown names are skipped. XML allows each name only once per element, so each field is
         /// set at most once.
         /// </summary>
-        public void Load(XElement lineElement)
+        public void Load(XElement panoElement)
         {
-            IEnumerable<XAttribute> attributes = lineElement.Attributes();
+            IEnumerable<XAttribute> attributes = panoElement.Attributes();
             foreach (XAttribute attribute in attributes)
             {
                 switch (attribute.Name.LocalName)

@@ -235,10 +235,10 @@ namespace ScrollOffsetBinding
 
         private void UpdatePanoList()
         {
-            bool onlyNewGraphics = this.checkBoxNewPanos.IsChecked.Value;
+            bool onlyNewPanos = this.checkBoxNewPanos.IsChecked.Value;
 
             // no additional filter selected - show all
-            if (!onlyNewGraphics && this.comboBoxCat1.SelectedIndex == 0 && string.IsNullOrWhiteSpace(this.textBoxSearch.Text))
+            if (!onlyNewPanos && this.comboBoxCat1.SelectedIndex == 0 && string.IsNullOrWhiteSpace(this.textBoxSearch.Text))
             {
                 this.dataGridPano.ItemsSource = this.panoList;                
                 this.UpdateCount(this.panoList.Count, this.panoList.Count);
@@ -258,8 +258,8 @@ namespace ScrollOffsetBinding
             {
                 addThisItem = true;
 
-                // only new graphics
-                if (onlyNewGraphics && !currPano.NewPano)                
+                // only new panoramas
+                if (onlyNewPanos && !currPano.NewPano)                
                 {
                     addThisItem = false;                    
                 }

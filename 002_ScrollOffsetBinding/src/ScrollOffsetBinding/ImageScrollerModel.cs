@@ -164,7 +164,7 @@ namespace ScrollOffsetBinding
             // once.
             IEnumerable<XElement> nodes = from c in xDoc.Elements()
                                         select c;
-            int i1;
+            int valueInt;
             foreach (XElement node in nodes)
             {
                 if (node.Name.LocalName == "ImageScroller")
@@ -172,7 +172,7 @@ namespace ScrollOffsetBinding
                     // ImageData is replaced only when the root is ImageScroller. Any attribute it
                     // does not name keeps its default.
                     imageData = new ImageData();
-                    i1 = 0;
+                    valueInt = 0;
                     IEnumerable<XAttribute> attributes = node.Attributes();
                     foreach (XAttribute attribute in attributes)
                     {
@@ -185,23 +185,23 @@ namespace ScrollOffsetBinding
                                 imageData.ImageTitle = attribute.Value;
                                 break;
                             case "X":
-                                // int.TryParse sets i1 to 0 on failure, so a value that is not a
+                                // int.TryParse sets valueInt to 0 on failure, so a value that is not a
                                 // number is stored as 0 rather than keeping an earlier attribute's
                                 // value.
-                                int.TryParse(attribute.Value, out i1);
-                                imageData.ImageStartPosX = i1;
+                                int.TryParse(attribute.Value, out valueInt);
+                                imageData.ImageStartPosX = valueInt;
                                 break;
                             case "A1":
-                                int.TryParse(attribute.Value, out i1);
-                                imageData.ImageAngleLeft = i1;
+                                int.TryParse(attribute.Value, out valueInt);
+                                imageData.ImageAngleLeft = valueInt;
                                 break;
                             case "A2":
-                                int.TryParse(attribute.Value, out i1);
-                                imageData.ImageAngleRight = i1;
+                                int.TryParse(attribute.Value, out valueInt);
+                                imageData.ImageAngleRight = valueInt;
                                 break;
                             case "Width":
-                                int.TryParse(attribute.Value, out i1);
-                                imageData.ImageWidth = i1;
+                                int.TryParse(attribute.Value, out valueInt);
+                                imageData.ImageWidth = valueInt;
                                 break;
                         }
                     }

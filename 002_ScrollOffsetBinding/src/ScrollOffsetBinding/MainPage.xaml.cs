@@ -723,15 +723,15 @@ namespace ScrollOffsetBinding
             // This is the pixel offset of the first tick relative to the image's left edge. The
             // pixels-per-degree value is truncated first. Example: width 3600, range 120, start
             // 90, left 100 gives 30 * (90 - 100) = -300, so the first tick lies left of the image.
-            int range2 = this.model.ImageData.ImageWidth / range * (startAngle - this.model.ImageData.ImageAngleLeft);
-            int len2 = 0;
+            int firstTickPosX = this.model.ImageData.ImageWidth / range * (startAngle - this.model.ImageData.ImageAngleLeft);
+            int tickNr = 0;
 
             while (startAngle < this.model.ImageData.ImageAngleRight)
             {
-                // The expression evaluates left to right as ((len2 * width) / range) * step in
+                // The expression evaluates left to right as ((tickNr * width) / range) * step in
                 // integers. For width 3600, range 120, step 15, each tick is 450 px after the
                 // previous one.
-                posX = range2 + len2 * this.model.ImageData.ImageWidth / range * angleScaleStep;
+                posX = firstTickPosX + tickNr * this.model.ImageData.ImageWidth / range * angleScaleStep;
                 Line l = new Line();
                 l.X1 = posX - this._xPosition;
                 l.Y1 = 0;
@@ -799,15 +799,15 @@ namespace ScrollOffsetBinding
                     label.TextAlignment = TextAlignment.Center;
                     label.VerticalAlignment = VerticalAlignment.Top;
                     label.Foreground = new SolidColorBrush(Colors.White);
-                    double posX2 = posX - this._xPosition - label.ActualWidth / 2;
+                    double labelPosX = posX - this._xPosition - label.ActualWidth / 2;
 
                     this.canvas1.Children.Add(label);
 
-                    Canvas.SetLeft(label, posX2);
+                    Canvas.SetLeft(label, labelPosX);
                     Canvas.SetTop(label, 10);
                 }
 
-                len2++;
+                tickNr++;
                 startAngle = startAngle + angleScaleStep;
             }
         }
