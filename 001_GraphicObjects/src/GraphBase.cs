@@ -53,8 +53,7 @@ namespace GraphicObjects
                 // mask is a uint, so the int is widened to long first; 0xFF112233 gives weight
                 // 0xFF000000 and A 255.
                 long weight = objColor & 0xff000000;
-                byte nr = (byte)(weight >> 24);
-                return nr;
+                return (byte)(weight >> 24);
             }
         }
 
@@ -64,8 +63,7 @@ namespace GraphicObjects
             {
                 // Bits 16 to 23 hold red; for 0xFF112233, R is 0x11.
                 int weight = objColor & 0x00ff0000;
-                byte nr = (byte)(weight >> 16);
-                return nr;
+                return (byte)(weight >> 16);
             }
         }
 
@@ -74,8 +72,7 @@ namespace GraphicObjects
             get
             {
                 int weight = objColor & 0x0000ff00;
-                byte nr = (byte)(weight >> 8);
-                return nr;
+                return (byte)(weight >> 8);
             }
         }
 
@@ -84,8 +81,7 @@ namespace GraphicObjects
             get
             {
                 int weight = objColor & 0x000000ff;
-                byte nr = (byte)(weight);
-                return nr;
+                return (byte)weight;
             }
         }
 

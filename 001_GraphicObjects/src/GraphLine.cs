@@ -92,24 +92,24 @@ namespace GraphicObjects
                 switch (attribute.Name.LocalName)
                 {
                     case "X1":
-                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+                        double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.X1 = result;
                         break;
                     case "Y1":
-                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+                        double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.Y1 = result;
                         break;
                     case "X2":
-                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+                        double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.X2 = result;
                         break;
                     case "Y2":
-                        double.TryParse(attribute.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+                        double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                         this.Y2 = result;
                         break;
                     case "Color":
                         int iResult;
-                        int.TryParse(attribute.Value.ToString(), out iResult);
+                        int.TryParse(attribute.Value, out iResult);
                         this.ObjColor = iResult;
                         break;
                     case "P":

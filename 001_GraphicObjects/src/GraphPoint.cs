@@ -77,7 +77,7 @@ namespace GraphicObjects
       set { this.url = value; }
     }
 
-    public void Load(System.Xml.Linq.XElement pointElement)
+    public void Load(XElement pointElement)
     {
       IEnumerable<XAttribute> attributes = pointElement.Attributes();
       foreach (XAttribute item in attributes)
@@ -88,38 +88,38 @@ namespace GraphicObjects
             Double value;
             // A value that fails to parse leaves the out variable at 0, so a malformed coordinate
             // loads as 0 rather than raising an error.
-            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            Double.TryParse(item.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosX = value;
             break;
           case "Y":
-            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            Double.TryParse(item.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosY = value;
             break;
           case "R":
-            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            Double.TryParse(item.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.Radius = value;
             break;
           case "Color":
             int colValue;
-            Int32.TryParse(item.Value.ToString(), out colValue);
+            Int32.TryParse(item.Value, out colValue);
             this.ObjColor = colValue;
             break;
           case "Group":
             // The colour variable is reused here; an unparsable group also becomes 0.
-            Int32.TryParse(item.Value.ToString(), out colValue);
+            Int32.TryParse(item.Value, out colValue);
             this.Group = colValue;
             break;
           case "ImageNr":
-            this.ImageNr = item.Value.ToString();
+            this.ImageNr = item.Value;
             break;
           case "Title":
-            this.Title = item.Value.ToString();
+            this.Title = item.Value;
             break;
           case "TitleE":
-            this.TitleE = item.Value.ToString();
+            this.TitleE = item.Value;
             break;
           case "URL":
-            this.Url = item.Value.ToString();
+            this.Url = item.Value;
             break;
           case "S":
             // Only "1" to "3" are recognised; any other value keeps the symbol set earlier, which
@@ -141,9 +141,9 @@ namespace GraphicObjects
       }
     }
 
-    public override System.Xml.Linq.XElement Store()
+    public override XElement Store()
     {
-      System.Xml.Linq.XElement resultNode = new System.Xml.Linq.XElement("Point");
+      XElement resultNode = new XElement("Point");
 
       // Positions are written with the invariant culture, so the decimal separator is a period on
       // every machine; Load parses them the same way.

@@ -91,19 +91,19 @@ namespace GraphicObjects
         {
           case "X":
             Double value;
-            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            Double.TryParse(item.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosX = value;
             break;
           case "Y":
-            Double.TryParse(item.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+            Double.TryParse(item.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             this.PosY = value;
             break;
           case "Text":
-            this.Text = item.Value.ToString();
+            this.Text = item.Value;
             break;
           case "Color":
             Int32 colValue;
-            Int32.TryParse(item.Value.ToString(), out colValue);
+            Int32.TryParse(item.Value, out colValue);
             this.ObjColor = colValue;
             break;
           case "HAlign":
@@ -133,21 +133,21 @@ namespace GraphicObjects
             break;
           case "CrLf":
             // Only the exact lowercase string "true" counts as true; "True" or "1" read as false.
-            this.UseCrLf = item.Value == "true" ? true : false;
+            this.UseCrLf = item.Value == "true";
             break;
           case "P":
-            this.Print = item.Value == "true" ? true : false;
+            this.Print = item.Value == "true";
             break;
           case "I":
-            this.UseForIndex = item.Value == "true" ? true : false;
+            this.UseForIndex = item.Value == "true";
             break;
         }
       }
     }
 
-    public override System.Xml.Linq.XElement Store()
+    public override XElement Store()
     {
-      System.Xml.Linq.XElement resultNode = new System.Xml.Linq.XElement("Text");
+      XElement resultNode = new XElement("Text");
 
       XAttribute attribute = new XAttribute("X", this.PosX.ToString(CultureInfo.InvariantCulture));
       resultNode.Add(attribute);
@@ -235,9 +235,7 @@ namespace GraphicObjects
     {
       // Only CR LF pairs are joined with ", "; a lone LF remains in the title. A null text throws
       // here.
-      string title = this.Text.Replace("\r\n", ", ");
-
-      return title;
+      return this.Text.Replace("\r\n", ", ");
     }
   }
 }

@@ -38,10 +38,10 @@ namespace ImageScroller
                 switch (attribute.Name.LocalName)
                 {
                     case "Title":
-                        this.Title = attribute.Value.ToString();
+                        this.Title = attribute.Value;
                         break;
                     case "ImageNr":
-                        this.ImageNr = attribute.Value.ToString();
+                        this.ImageNr = attribute.Value;
                         break;
                 }
             }

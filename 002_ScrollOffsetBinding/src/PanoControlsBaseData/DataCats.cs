@@ -36,7 +36,7 @@ namespace PanoControlsBaseData
         /// Reads the Nr and Name attributes and the Item children; attributes that are unknown or
         /// fail to parse are skipped and keep their previous value.
         /// </summary>
-        public void Load(System.Xml.Linq.XElement rootElement)
+        public void Load(XElement rootElement)
         {
             // attributes
             IEnumerable<XAttribute> catAttributes = rootElement.Attributes();
@@ -179,7 +179,7 @@ namespace PanoControlsBaseData
             set { this.parentItem = value; }
         }
 
-        public void Load(System.Xml.Linq.XElement rootElement)
+        public void Load(XElement rootElement)
         {
             int valueInt = 0;
             IEnumerable<XAttribute> catAttributes = rootElement.Attributes();
@@ -258,7 +258,7 @@ namespace PanoControlsBaseData
     /// </summary>
     public class DataCats : List<DataCat>
 	{
-    	public void Load(System.Xml.Linq.XElement rootElement)
+    	public void Load(XElement rootElement)
         {
             DataCat currDataCat;
 

@@ -110,15 +110,15 @@ namespace PanoControlsBaseData
                 switch (attribute.Name.LocalName)
                 {
                     case "Nr":
-                        this.PanoNr = attribute.Value.ToString();
+                        this.PanoNr = attribute.Value;
                         break;
                     case "Title":
-                        this.Title = attribute.Value.ToString();
+                        this.Title = attribute.Value;
                         break;
                     case "Date":
                         // On failure TryParse writes DateTime.MinValue into the field, so the
                         // constructor default is put back. Parsing uses the current culture.
-                        if (DateTime.TryParse(attribute.Value.ToString(), out date) == false)
+                        if (DateTime.TryParse(attribute.Value, out date) == false)
                         {
                             date = new DateTime(2010, 11, 1);
                         }
@@ -126,27 +126,27 @@ namespace PanoControlsBaseData
                     case "Cat1":
                         // On failure int.TryParse writes 0, so an unparsable "Cat1" gives category
                         // 0, not the default 1.
-                        int.TryParse(attribute.Value.ToString(), out cat1);
+                        int.TryParse(attribute.Value, out cat1);
                         break;
                     case "Cat2":
-                        int.TryParse(attribute.Value.ToString(), out cat2);
+                        int.TryParse(attribute.Value, out cat2);
                         break;
                     case "New":
                         // Only the exact lowercase text "true" sets the flag. "True" or "1" give
                         // false.
-                        this.newPano = (attribute.Value.ToString() == "true");
+                        this.newPano = (attribute.Value == "true");
                         break;
                     case "H":
                         // An unparsable height becomes 0.
-                        int.TryParse(attribute.Value.ToString(), out height);
+                        int.TryParse(attribute.Value, out height);
                         break;
                     case "Lo":
                         // Parsed with the current culture's number format. On failure the
                         // coordinate becomes 0.
-                        double.TryParse(attribute.Value.ToString(), out longitude);
+                        double.TryParse(attribute.Value, out longitude);
                         break;
                     case "La":
-                        double.TryParse(attribute.Value.ToString(), out latitude);
+                        double.TryParse(attribute.Value, out latitude);
                         break;
                 }
             }

@@ -9,10 +9,7 @@ namespace ScrollOffsetBinding
         {
             // Throws if the bound value is null or not a DateTime; the format is fixed and ignores
             // the culture, e.g. 05.03.2011.
-            DateTime dateVal = (DateTime)value;
-            string dateString = dateVal.ToString("dd.MM.yyyy");
-
-            return dateString;
+            return ((DateTime)value).ToString("dd.MM.yyyy");
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
